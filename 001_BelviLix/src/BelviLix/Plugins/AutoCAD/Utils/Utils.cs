@@ -1,0 +1,72 @@
+using System;
+using System.Windows;
+
+
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+using Autodesk.AutoCAD.EditorInput;
+
+using Aux = Autodesk.AutoCAD.ApplicationServices.Application;
+using BelviLix.Plugins.MagiCOM;
+
+namespace BelviLix.Plugins.AutoCAD.Utils
+{
+    /// <summary>
+    /// Enum MtextAlign
+    /// </summary>
+    public enum MtextAlign
+    {
+        /// <summary>
+        /// Starts at 1, so default(MtextAlign), which is 0, is not one of the named values.
+        /// </summary>
+        Left = 1,
+        Center = 2,
+        Right = 3
+    }
+
+     //
+    // Summary:
+    //     Specifies retVal of the SelectObjects* methods.
+    //
+    /// <summary>
+    /// Enum for SelectObject* methods ret val.
+    /// </summary>
+    public enum SelectObjectsRetVal
+    {
+        /// <summary>
+        /// User selected OK
+        /// </summary>
+        OK,
+        /// <summary>
+        /// User selected Cancel or close window
+        /// </summary>
+        Cancelled,
+        /// <summary>
+        /// Error
+        /// </summary>
+        Error
+    }
+}
+
+namespace BelviLix.Plugins.MagiCOM
+{
+    public class Utils
+    {
+        /// <summary>
+        /// System type enum of ED2BelviLix
+        /// </summary>
+        [FlagsAttribute]
+        public enum PipeSystemType
+        {
+            /// <summary>
+            /// NONE is 0x1, not zero, so a zero value means no flag set, which differs from NONE;
+            /// BOTH is its own bit and is not COOLING | HEATING, which would be 0x6.
+            /// </summary>
+            NONE = 0x1,
+            COOLING = 0x2,
+            HEATING = 0x4,
+            BOTH = 0x8
+        }
+    }
+}
