@@ -151,9 +151,7 @@ namespace BelviLix.Plugins.MagiCOM
                 mCallTrackerStr = apiVersion > 201104 && IsLoaded() ? 
                     $"Newer version of BelviLix (API {apiVersion}) is required" :
                     "BelviLix is not loaded";
-                // The exception is built but not thrown, so execution goes on to the mMc call that
-                // follows.
-                BelviLix.Plugins.ApplicationException MagiCODAppException = new BelviLix.Plugins.ApplicationException(mCallTrackerStr);
+                throw new BelviLix.Plugins.ApplicationException(mCallTrackerStr);
             }
 
         }
@@ -547,9 +545,7 @@ namespace BelviLix.Plugins.MagiCOM
                 {
                     betterErrStr = callStr;
                 }
-                // Built but not thrown; the error code goes back to the caller only as the return
-                // value.
-                MagiCOMException MagiCOMException = new MagiCOMException(betterErrStr, err, lastErrorMsg, mCallTrackerStr);
+                throw new MagiCOMException(betterErrStr, err, lastErrorMsg, mCallTrackerStr);
             }
 
         }
@@ -558,8 +554,7 @@ namespace BelviLix.Plugins.MagiCOM
         {
             lock (mLockObject)
             {
-                // Needs the 202107 interface; with an older server, mMc202107 is null when the
-                // call is made.
+                // Needs the 202107 interface; CheckLoaded throws when the server lacks it.
                 CheckLoaded(202107);
                 int err = mMc202107.getProductQpdStreamAsBase64(out datasetQpdStreamBase64);
                 if ((mTrackCalls == true) || (mLogErrors == true) || (mLogEverything == true))
