@@ -13,6 +13,8 @@ using BelviLix.Plugins.AutoCAD.AHU;
 
 namespace BelviLix.Plugins.AutoCAD
 {
+	using Application = Autodesk.AutoCAD.ApplicationServices.Application;
+
 	public class BelviLixMgr
 	{
 
@@ -65,11 +67,6 @@ namespace BelviLix.Plugins.AutoCAD
 							belviLixAhu.ReadChildComponents();
 							selectedAhu = belviLixAhu;
 						}
-
-						// Non-short-circuit &, with both sides plain bools, so the result equals
-						// &&. A component under only_unit is dropped and the prompt repeats.
-						if (belviLixAhu.IsComponent & only_unit)
-							selectedAhu = null;
 
 						if (selectedAhu == null)
 							continue;

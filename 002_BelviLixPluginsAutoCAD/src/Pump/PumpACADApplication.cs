@@ -1,5 +1,4 @@
 using BelviLix.Plugins.Application.Pump;
-using BelviLix.Plugins.AutoCAD.Ribbon;
 using BelviLix.Plugins.AutoCAD.Utils;
 using BelviLix.Plugins.Common;
 using BelviLix.Plugins.MagiCOM;

@@ -42,9 +42,9 @@ namespace BelviLix.Plugins.AutoCAD.Pump
                 {
                     case SelectObjectsRetVal.Success:
                         {
-                            // Only the first selected object is used. An unsupported pick falls
-                            // through to the message box below and the loop prompts again.
-                            if (!HandleSelection(systems, objectList.First(), out var pumpPipeworkData)) continue;
+                            // Only the first selected object is used. An unsupported pick leaves
+                            // the switch to the message box below and the loop prompts again.
+                            if (!HandleSelection(systems, objectList.First(), out var pumpPipeworkData)) break;
                             return pumpPipeworkData;
                         }
 

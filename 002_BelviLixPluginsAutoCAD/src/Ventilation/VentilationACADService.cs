@@ -736,7 +736,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                             if (system.PipeSystemType == PipeSystemType.Heating)
                                 v.HeatingPower = magiCom.GetPartAttribute<double>(h, "/part/p_heating/w", 0.0);
                             if (system.PipeSystemType == PipeSystemType.Cooling)
-                                v.CoolingPower = magiCom.GetPartAttribute<double>(h, "/part/p_heating/w", 0.0);
+                                v.CoolingPower = magiCom.GetPartAttribute<double>(h, "/part/p_cooling/w", 0.0);
 
                         }
                         else
@@ -1084,7 +1084,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
 
             if (airDevice.QpdMemoryStream != null)
             {
-                magiCom.AddDeviceToBelviLixProject(airDevice.QpdMemoryStream, airDevice.Class, selectedVariantUserCode,
+                returnValue = magiCom.AddDeviceToBelviLixProject(airDevice.QpdMemoryStream, airDevice.Class, selectedVariantUserCode,
                     airDevice.ID, variantId);
             }
             else
@@ -1093,8 +1093,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                     airDevice.ID, variantId);
             }
 
-            // returnValue is only set on the temp-file path, so a failure reported by the
-            // memory-stream insert is not detected here.
+            // A failure reported by either insert stops here.
             if (returnValue != 0)
             {
                 throw new Exception(string.Empty);

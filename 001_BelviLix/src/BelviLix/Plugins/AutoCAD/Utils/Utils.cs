@@ -22,7 +22,11 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         /// </summary>
         Left = 1,
         Center = 2,
-        Right = 3
+        Right = 3,
+        /// <summary>
+        /// 7, not 4: the values follow the text attachment points (1-3 top row, 7 bottom left).
+        /// </summary>
+        BottomLeft = 7
     }
 
      //
@@ -45,13 +49,25 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         /// <summary>
         /// Error
         /// </summary>
-        Error
+        Error,
+        /// <summary>
+        /// User pressed Enter without selecting
+        /// </summary>
+        RETURN,
+        /// <summary>
+        /// Enter pressed twice in a row (SelectObjects reports each Enter as RETURN)
+        /// </summary>
+        DOUBLERETURN,
+        // Other names of the values above.
+        Success = OK,
+        RetOkNone = OK,
+        Fail = Cancelled
     }
 }
 
-namespace BelviLix.Plugins.MagiCOM
+namespace BelviLix.Plugins
 {
-    public class Utils
+    public partial class Utils
     {
         /// <summary>
         /// System type enum of ED2BelviLix
@@ -66,7 +82,9 @@ namespace BelviLix.Plugins.MagiCOM
             NONE = 0x1,
             COOLING = 0x2,
             HEATING = 0x4,
-            BOTH = 0x8
+            BOTH = 0x8,
+            Cooling = COOLING,
+            Heating = HEATING
         }
     }
 }

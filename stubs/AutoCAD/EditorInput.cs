@@ -1,0 +1,145 @@
+// Stand-in for AutoCAD: the command line editor, reading from standard input and writing to standard output.
+using System;
+using System.Globalization;
+using System.Linq;
+using Autodesk.AutoCAD.DatabaseServices;
+using Autodesk.AutoCAD.Geometry;
+
+namespace Autodesk.AutoCAD.EditorInput
+{
+    public enum PromptStatus
+    {
+        OK,
+        /// <summary>
+        /// Enter without input.
+        /// </summary>
+        None,
+        /// <summary>
+        /// Esc, or end of input.
+        /// </summary>
+        Cancel,
+        Error
+    }
+
+    public class PromptPointResult
+    {
+        internal PromptPointResult(PromptStatus status, Point3d value)
+        {
+            Status = status;
+            Value = value;
+        }
+
+        public PromptStatus Status { get; }
+        public Point3d Value { get; }
+    }
+
+    public class SelectionSet
+    {
+        private readonly ObjectId[] objectIds;
+
+        internal SelectionSet(ObjectId[] objectIds)
+        {
+            this.objectIds = objectIds;
+        }
+
+        public ObjectId[] GetObjectIds()
+        {
+            return objectIds;
+        }
+    }
+
+    public class PromptSelectionResult
+    {
+        internal PromptSelectionResult(PromptStatus status, SelectionSet value)
+        {
+            Status = status;
+            Value = value;
+        }
+
+        public PromptStatus Status { get; }
+        /// <summary>
+        /// Null unless Status is OK.
+        /// </summary>
+        public SelectionSet Value { get; }
+    }
+
+    public class Editor
+    {
+        private ObjectId[] impliedSelection = new ObjectId[0];
+
+        /// <summary>
+        /// Transforms user coordinates into world coordinates; identity unless set.
+        /// </summary>
+        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+
+        public void Command(params object[] parameters)
+        {
+            Console.WriteLine(string.Join(" ", parameters));
+        }
+
+        public void WriteMessage(string message)
+        {
+            Console.WriteLine(message);
+        }
+
+        /// <summary>
+        /// Reads "x,y" or "x,y,z" (invariant culture); an empty line gives None, "esc" or end of
+        /// input gives Cancel.
+        /// </summary>
+        public PromptPointResult GetPoint(string message)
+        {
+            Console.WriteLine(message);
+            string line = Console.ReadLine();
+            if (line == null || line.Trim() == "esc")
+            {
+                return new PromptPointResult(PromptStatus.Cancel, new Point3d());
+            }
+            if (line.Trim().Length == 0)
+            {
+                return new PromptPointResult(PromptStatus.None, new Point3d());
+            }
+            double[] coordinates = line.Split(',').Select(c => double.Parse(c, CultureInfo.InvariantCulture)).ToArray();
+            return new PromptPointResult(PromptStatus.OK,
+                new Point3d(coordinates[0], coordinates[1], coordinates.Length > 2 ? coordinates[2] : 0.0));
+        }
+
+        /// <summary>
+        /// Reads the handles of the picked objects separated by spaces; an empty line gives None,
+        /// "esc" or end of input gives Cancel.
+        /// </summary>
+        public PromptSelectionResult GetSelection(string message)
+        {
+            Console.WriteLine(message);
+            string line = Console.ReadLine();
+            if (line == null || line.Trim() == "esc")
+            {
+                return new PromptSelectionResult(PromptStatus.Cancel, null);
+            }
+            if (line.Trim().Length == 0)
+            {
+                return new PromptSelectionResult(PromptStatus.None, null);
+            }
+            ObjectId[] picked = line.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(handle => new ObjectId(handle)).ToArray();
+            return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(picked));
+        }
+
+        /// <summary>
+        /// The pick-first selection: OK with the objects selected before the command, Error when
+        /// there are none.
+        /// </summary>
+        public PromptSelectionResult SelectImplied()
+        {
+            if (impliedSelection.Length == 0)
+            {
+                return new PromptSelectionResult(PromptStatus.Error, null);
+            }
+            return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(impliedSelection));
+        }
+
+        public void SetImpliedSelection(ObjectId[] selectedObjects)
+        {
+            impliedSelection = selectedObjects;
+        }
+    }
+}
