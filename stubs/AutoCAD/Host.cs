@@ -25,11 +25,19 @@ namespace Autodesk.AutoCAD.Runtime
             if (startType != null)
             {
                 application = (IExtensionApplication)Activator.CreateInstance(startType);
-                application.Initialize();
+                try
+                {
+                    application.Initialize();
+                }
+                catch (Exception e)
+                {
+                    Console.WriteLine(e.GetBaseException().Message);
+                }
             }
 
             var commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
-            foreach (Type type in plugin.GetExportedTypes())
+            // The commands are those of the start class, or of every type when there is none.
+            foreach (Type type in startType != null ? new[] { startType } : plugin.GetExportedTypes())
             {
                 foreach (MethodInfo method in type.GetMethods())
                 {
@@ -73,13 +81,9 @@ namespace Autodesk.AutoCAD.Runtime
                     }
                     method.Invoke(target, null);
                 }
-                catch (TargetInvocationException e)
-                {
-                    Console.WriteLine(e.InnerException.Message);
-                }
                 catch (Exception e)
                 {
-                    Console.WriteLine(e.Message);
+                    Console.WriteLine(e.GetBaseException().Message);
                 }
             }
             Console.WriteLine();
