@@ -36,8 +36,7 @@ namespace BelviLix.Tests
         [Theory]
         [InlineData("2A0 2A1\n", SelectObjectsRetVal.OK, "2A0,2A1")]
         [InlineData("\n", SelectObjectsRetVal.RETURN, "")]
-        [InlineData("esc\n", SelectObjectsRetVal.Cancelled, "")]
-        [InlineData("", SelectObjectsRetVal.Cancelled, "")]
+        [InlineData("esc\n", SelectObjectsRetVal.RETURN, "")]
         public void SelectionOutcomeGivesItsRetVal(string input, SelectObjectsRetVal expected, string expectedHandles)
         {
             Console.SetIn(new StringReader(input));

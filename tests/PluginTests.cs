@@ -1,8 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
+using Autodesk.AutoCAD.ApplicationServices;
+using Autodesk.AutoCAD.DatabaseServices;
 using BelviLix.Plugins.AutoCAD;
 using BelviLix.Plugins.AutoCAD.Device;
+using BelviLix.Plugins.AutoCAD.Properties;
 using BelviLix.Plugins.AutoCAD.Spaces;
 using BelviLix.Plugins.AutoCAD.Ventilation;
 using BelviLix.Plugins.Models;
@@ -17,9 +21,14 @@ namespace BelviLix.Tests
     [Collection("Console")]
     public class PluginTests
     {
+        private static Document Document
+        {
+            get { return Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument; }
+        }
+
         private static string NewObject()
         {
-            return Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument.Database.AddObject().Handle;
+            return Document.Database.AddObject().Handle;
         }
 
         [Fact]
@@ -53,6 +62,31 @@ namespace BelviLix.Tests
             Assert.Null(merged.ExtractSystemID);
             Assert.Equal("2", application.GetRoomSettings(new List<string> { room1 }).ExtractSystemID);
             Assert.Null(application.GetRoomSettings(new List<string> { emptyRoom }));
+        }
+
+        [Fact]
+        public void RoomBorderMustBeAClosedCurve()
+        {
+            var output = new StringWriter();
+            Console.SetOut(output);
+            ObjectId text = Document.Database.AddObject(new MText()), openLine = Document.Database.AddObject(new Polyline());
+            ObjectId border = Document.Database.AddObject(new Polyline { Closed = true });
+            Console.SetIn(new StringReader(text.Handle + "\n" + openLine.Handle + "\n" + border.Handle + "\n"));
+
+            List<string> rooms = new SpaceACADService(null).SelectRooms(RoomSelectionType.RoomTagAndBoundaries, 0);
+
+            Assert.Equal(new[] { border.Handle }, rooms);
+            Assert.Equal(2, output.ToString().Split('\n').Count(line => line.StartsWith(Resources.InvalidRoomShapeText)));
+        }
+
+        [Fact]
+        public void RoomDrawnFromTwoCornersIsAClosedPolylineOfTheDrawing()
+        {
+            Console.SetIn(new StringReader("0,0\n4000,3000\n"));
+
+            string room = Assert.Single(new SpaceACADService(null).SelectRooms(RoomSelectionType.DrawRoom, 0));
+
+            Assert.True(((Polyline)Document.Database.GetObject(room)).Closed);
         }
 
         [Fact]

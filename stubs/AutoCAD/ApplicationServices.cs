@@ -20,7 +20,12 @@ namespace Autodesk.AutoCAD.ApplicationServices
 
     public class Document
     {
-        public Editor Editor { get; } = new Editor();
+        public Document()
+        {
+            Editor = new Editor(Database);
+        }
+
+        public Editor Editor { get; }
         public Database Database { get; } = new Database();
 
         /// <summary>

@@ -52,6 +52,19 @@ namespace Autodesk.AutoCAD.DatabaseServices
     }
 
     /// <summary>
+    /// A line, arc or polyline; a closed one bounds an area.
+    /// </summary>
+    public class Curve
+    {
+        public bool Closed { get; set; }
+    }
+
+    public class Polyline : Curve
+    {
+        public List<Point3d> Vertices { get; } = new List<Point3d>();
+    }
+
+    /// <summary>
     /// The objects of a drawing in the order they were added, each with its xrecords
     /// (text values kept under an application name and a variable name).
     /// </summary>
@@ -79,6 +92,16 @@ namespace Autodesk.AutoCAD.DatabaseServices
             objectIds.Add(id);
             entities.Add(id.Handle, entity);
             return id;
+        }
+
+        /// <summary>
+        /// The object's entity; null when it has none or the handle is not in the drawing.
+        /// </summary>
+        public object GetObject(string handle)
+        {
+            object entity;
+            entities.TryGetValue(handle, out entity);
+            return entity;
         }
 
         /// <summary>

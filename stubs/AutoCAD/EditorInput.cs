@@ -1,6 +1,7 @@
 // Stand-in for AutoCAD: the command line editor, reading from standard input and writing to standard output.
 using System;
 using System.Globalization;
+using System.IO;
 using System.Linq;
 using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
@@ -15,7 +16,7 @@ namespace Autodesk.AutoCAD.EditorInput
         /// </summary>
         None,
         /// <summary>
-        /// Esc, or end of input.
+        /// Esc.
         /// </summary>
         Cancel,
         Error
@@ -65,16 +66,33 @@ namespace Autodesk.AutoCAD.EditorInput
 
     public class Editor
     {
+        private readonly Database database;
         private ObjectId[] impliedSelection = new ObjectId[0];
+
+        internal Editor(Database database)
+        {
+            this.database = database;
+        }
 
         /// <summary>
         /// Transforms user coordinates into world coordinates; identity unless set.
         /// </summary>
         public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
 
+        /// <summary>
+        /// Writes the command; "_RECTANG" with two corners also adds the closed rectangular
+        /// polyline through them to the drawing.
+        /// </summary>
         public void Command(params object[] parameters)
         {
             Console.WriteLine(string.Join(" ", parameters));
+            if (parameters.Length == 3 && "_RECTANG".Equals(parameters[0]) && parameters[1] is Point3d && parameters[2] is Point3d)
+            {
+                Point3d first = (Point3d)parameters[1], second = (Point3d)parameters[2];
+                Polyline border = new Polyline { Closed = true };
+                border.Vertices.AddRange(new[] { first, new Point3d(second.X, first.Y, first.Z), second, new Point3d(first.X, second.Y, first.Z) });
+                database.AddObject(border);
+            }
         }
 
         public void WriteMessage(string message)
@@ -83,14 +101,12 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         /// <summary>
-        /// Reads "x,y" or "x,y,z" (invariant culture); an empty line gives None, "esc" or end of
-        /// input gives Cancel.
+        /// Reads "x,y" or "x,y,z" (invariant culture); an empty line gives None, "esc" gives Cancel.
         /// </summary>
         public PromptPointResult GetPoint(string message)
         {
-            Console.WriteLine(message);
-            string line = Console.ReadLine();
-            if (line == null || line.Trim() == "esc")
+            string line = ReadLine(message);
+            if (line.Trim() == "esc")
             {
                 return new PromptPointResult(PromptStatus.Cancel, new Point3d());
             }
@@ -105,13 +121,12 @@ namespace Autodesk.AutoCAD.EditorInput
 
         /// <summary>
         /// Reads the handles of the picked objects separated by spaces; an empty line gives None,
-        /// "esc" or end of input gives Cancel.
+        /// "esc" gives Cancel.
         /// </summary>
         public PromptSelectionResult GetSelection(string message)
         {
-            Console.WriteLine(message);
-            string line = Console.ReadLine();
-            if (line == null || line.Trim() == "esc")
+            string line = ReadLine(message);
+            if (line.Trim() == "esc")
             {
                 return new PromptSelectionResult(PromptStatus.Cancel, null);
             }
@@ -135,6 +150,20 @@ namespace Autodesk.AutoCAD.EditorInput
                 return new PromptSelectionResult(PromptStatus.Error, null);
             }
             return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(impliedSelection));
+        }
+
+        /// <summary>
+        /// Writes the prompt and reads the answer; throws EndOfStreamException once the input has ended.
+        /// </summary>
+        private static string ReadLine(string message)
+        {
+            Console.WriteLine(message);
+            string line = Console.ReadLine();
+            if (line == null)
+            {
+                throw new EndOfStreamException("The input has ended.");
+            }
+            return line;
         }
 
         public void SetImpliedSelection(ObjectId[] selectedObjects)

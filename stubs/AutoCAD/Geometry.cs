@@ -1,4 +1,6 @@
 // Stand-in for AutoCAD: geometry types of the .NET API, plain arithmetic.
+using System.Globalization;
+
 namespace Autodesk.AutoCAD.Geometry
 {
     /// <summary>
@@ -39,6 +41,14 @@ namespace Autodesk.AutoCAD.Geometry
                 m[0] * X + m[1] * Y + m[2] * Z + m[3],
                 m[4] * X + m[5] * Y + m[6] * Z + m[7],
                 m[8] * X + m[9] * Y + m[10] * Z + m[11]);
+        }
+
+        /// <summary>
+        /// "x,y,z" in the invariant culture, as a point is typed on the command line.
+        /// </summary>
+        public override string ToString()
+        {
+            return string.Format(CultureInfo.InvariantCulture, "{0},{1},{2}", X, Y, Z);
         }
     }
 

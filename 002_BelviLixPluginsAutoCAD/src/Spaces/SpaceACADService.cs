@@ -7,7 +7,7 @@ using BelviLix.Plugins.Common;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Spaces;
 using BelviLix.Plugins.Services;
-using ObjectId = Autodesk.AutoCAD.DatabaseServices.ObjectId;
+using Autodesk.AutoCAD.DatabaseServices;
 
 namespace BelviLix.Plugins.AutoCAD.Spaces
 {
@@ -38,7 +38,7 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                 return DrawRoom();
             }
 
-            // A pick is accepted only when every picked object is in the drawing; otherwise the
+            // A pick is accepted only when every picked object is a closed curve; otherwise the
             // user is told and asked again.
             while (true)
             {
@@ -49,8 +49,8 @@ namespace BelviLix.Plugins.AutoCAD.Spaces
                     return new List<string>();
                 }
 
-                List<string> drawingHandles = ACADUtils.GetAllObjectHandles();
-                if (selectedHandles.Count > 0 && selectedHandles.TrueForAll(handle => drawingHandles.Contains(handle)))
+                Database database = Application.DocumentManager.MdiActiveDocument.Database;
+                if (selectedHandles.Count > 0 && selectedHandles.TrueForAll(handle => (database.GetObject(handle) as Curve)?.Closed == true))
                 {
                     return selectedHandles;
                 }

@@ -82,8 +82,8 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         }
 
         /// <summary>
-        /// Asks the user to select objects: picked objects give OK, Enter gives RETURN and Esc
-        /// gives Cancelled, each of the last two with an empty list.
+        /// Asks the user to select objects: picked objects give OK; Enter and Esc give RETURN
+        /// (the prompts say Esc continues without data), with an empty list.
         /// </summary>
         public static AcadHandlesList SelectObjects(string prompt, out SelectObjectsRetVal retVal)
         {
@@ -96,10 +96,8 @@ namespace BelviLix.Plugins.AutoCAD.Utils
                     handles.AddRange(result.Value.GetObjectIds().Select(objectId => objectId.Handle));
                     break;
                 case PromptStatus.None:
-                    retVal = SelectObjectsRetVal.RETURN;
-                    break;
                 case PromptStatus.Cancel:
-                    retVal = SelectObjectsRetVal.Cancelled;
+                    retVal = SelectObjectsRetVal.RETURN;
                     break;
                 default:
                     retVal = SelectObjectsRetVal.Error;

@@ -61,7 +61,7 @@ namespace BelviLix.Plugins.AutoCAD.Utils
         // Other names of the values above.
         Success = OK,
         RetOkNone = OK,
-        Fail = Cancelled
+        Fail = RETURN
     }
 }
 
