@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using BelviLix.Plugins;
 using BelviLix.Plugins.Common;
@@ -61,6 +62,24 @@ namespace BelviLix.Tests
 
             Assert.Null(Utils.DeserializeToProduct(string.Empty));
             Assert.Null(Utils.DeserializeToProduct(XmlSerializeUtils.SerializeObject(new RoomSettings())));
+        }
+
+        [Fact]
+        public void PackageFileCarriesItsDevicesDatabases()
+        {
+            var package = new AirDevicePackage
+            {
+                Devices = new List<AirDevice> { Product(new AirDevice(), new AirDeviceVariant()) },
+                Inlet = Product(new RoofInlet(), new AirDeviceVariant())
+            };
+            package.Devices[0].QpdMemoryStream = new MemoryStream(new byte[] { 1, 2, 3 });
+            package.Inlet.QpdMemoryStream = new MemoryStream(new byte[] { 4, 5 });
+
+            var read = XmlSerializeUtils.DeserializeObject<AirDevicePackage>(XmlSerializeUtils.SerializeObject(package), null);
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, read.Devices[0].QpdMemoryStream.ToArray());
+            Assert.Equal(new byte[] { 4, 5 }, read.Inlet.QpdMemoryStream.ToArray());
+            Assert.Null(read.ExhaustDevice);
         }
 
         [Fact]

@@ -2,15 +2,20 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Runtime.Serialization;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
+using BelviLix.Plugins.Application.Device;
 using BelviLix.Plugins.AutoCAD;
 using BelviLix.Plugins.AutoCAD.Device;
 using BelviLix.Plugins.AutoCAD.Properties;
 using BelviLix.Plugins.AutoCAD.Spaces;
 using BelviLix.Plugins.AutoCAD.Ventilation;
 using BelviLix.Plugins.Models;
+using BelviLix.Plugins.Models.Device;
 using BelviLix.Plugins.Models.Spaces;
+using BelviLix.Plugins.Models.Ventilation;
+using BelviLix.Plugins.QPD;
 using Xunit;
 
 namespace BelviLix.Tests
@@ -45,6 +50,67 @@ namespace BelviLix.Tests
             Assert.Same(customerData, Assert.Single(project.Devices).CustomerData);
             Assert.NotEqual(before, customerData.SessionGuid);
             Assert.NotEqual(Guid.Empty, customerData.SessionGuid);
+        }
+
+        /// <summary>
+        /// The plug-in's own device application needs WPF to load its devices, so the insert is
+        /// run through the base class here.
+        /// </summary>
+        private class DeviceApplication : DevicePluginApplication
+        {
+            public DeviceApplication() : base("Test") { }
+
+            public override DeviceProject CommandInsertDevice(ref bool validateSystems, CustomerData customerData)
+            {
+                throw new NotSupportedException();
+            }
+        }
+
+        [Fact]
+        public void DeviceDatabaseIsCopiedWhereInstallHandsItToTheServer()
+        {
+            string folder = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString())).FullName;
+            string deviceFile = Path.Combine(folder, "device.xml");
+            using (FileStream stream = File.Create(deviceFile))
+            {
+                new DataContractSerializer(typeof(PluginDevice)).WriteObject(stream, new PluginDevice { ID = "D1", DatabaseFileName = "device.qpd" });
+            }
+            File.WriteAllBytes(Path.Combine(folder, "device.qpd"), new byte[] { 1, 2, 3 });
+            CustomerData customerData = CustomerData.CustomerSpecificData;
+
+            Assert.False(new DeviceApplication().Install(deviceFile, new PluginDevice { CustomerData = customerData }));
+
+            Assert.Equal(new byte[] { 1, 2, 3 }, File.ReadAllBytes(customerData.GetApplicationTempFilePath("device.qpd")));
+            Directory.Delete(folder, true);
+            customerData.ApplicationTempFilesClear();
+        }
+
+        [Fact]
+        public void SilencerIsInsertedFromTheProductDatabaseRecordOfItsCode()
+        {
+            string database = Path.Combine(Path.GetDirectoryName(typeof(QPDManager).Assembly.Location), "Products.qpd");
+            var silencer = new Silencer
+            {
+                Class = "dSilencerType", ProductCodes = new List<ProductCode> { new ProductCode { Area = "ALL", Value = "SIL-1" } },
+                Variants = new List<AirDeviceVariant> { new AirDeviceVariant { ProductCodes = new List<ProductCode> { new ProductCode { Area = "ALL", Value = "SIL-1-100" } } } }
+            };
+            var service = new VentilationACADService();
+            Assert.Equal("Product could not be found from database.", Assert.Throws<Exception>(() => service.InsertSilencer(silencer)).Message);
+
+            File.WriteAllText(database, "<QpdDatabase><Record Table='0' ID='S1' Class='dSilencerType' Variant='false'><ProductCode Area='ALL'>SIL-1</ProductCode></Record>" +
+                "<Record Table='0' ID='SV1' Class='dSilencerType' Variant='true'><ProductCode Area='ALL'>SIL-1-100</ProductCode></Record></QpdDatabase>");
+            var output = new StringWriter();
+            Console.SetOut(output);
+            try
+            {
+                Assert.Equal("S1", service.InsertSilencer(silencer));
+            }
+            finally
+            {
+                File.Delete(database);
+            }
+
+            Assert.Contains("-MAGIINSTALLNEWPRODUCT " + silencer.QpdTempFileName + " dSilencerType S1", output.ToString());
         }
 
         [Fact]

@@ -97,17 +97,22 @@ namespace BelviLix.Plugins.Models
         }
 
         /// <summary>
-        /// Deletes this session's temporary folder with its files.
+        /// Deletes the application's temporary folder with the files of every session.
         /// </summary>
         public void ApplicationTempFilesClear()
         {
-            if (Directory.Exists(SessionTempFolder()))
-                Directory.Delete(SessionTempFolder(), true);
+            if (Directory.Exists(ApplicationTempFolder()))
+                Directory.Delete(ApplicationTempFolder(), true);
+        }
+
+        private string ApplicationTempFolder()
+        {
+            return Path.Combine(Path.GetTempPath(), ApplicationName);
         }
 
         private string SessionTempFolder()
         {
-            return Path.Combine(Path.GetTempPath(), ApplicationName, SessionGuid.ToString());
+            return Path.Combine(ApplicationTempFolder(), SessionGuid.ToString());
         }
 
         /// <summary>

@@ -46,9 +46,21 @@ namespace BelviLix.Plugins.Application.Device
             if (fileName == null)
                 return false;
 
+            return Install(fileName, read);
+        }
+
+        /// <summary>
+        /// Installs the device of the file with the duct data read. Its database, the file named by
+        /// DatabaseFileName beside the device file, is first copied to the session's temporary
+        /// folder, where Install hands it to the server.
+        /// </summary>
+        internal bool Install(string fileName, PluginDevice read)
+        {
             PluginDevice device = ReadDevice(fileName);
             device.Properties = read.Properties;
             device.CustomerData = read.CustomerData;
+            File.Copy(Path.Combine(Path.GetDirectoryName(fileName), device.DatabaseFileName),
+                device.CustomerData.GetApplicationTempFilePath(device.DatabaseFileName), true);
             return device.Install();
         }
 

@@ -37,8 +37,10 @@ namespace BelviLix.Plugins.Application.Pump
             if (pipeworkData == null)
                 return;
 
-            string fileName = ProductFile.Pick(String.Format("{0}: select the pump for {1} l/s, {2} Pa",
-                PluginName, pipeworkData.Flow, pipeworkData.PressureDrop));
+            // A sprinkler pipe's pressure drop is read in mbar only.
+            string pressureDrop = pipeworkData.PressureDropMbar != 0 ? pipeworkData.PressureDropMbar + " mbar" : pipeworkData.PressureDrop + " Pa";
+            string fileName = ProductFile.Pick(String.Format("{0}: select the pump for {1} l/s, {2}",
+                PluginName, pipeworkData.Flow, pressureDrop));
             if (fileName == null)
                 return;
 

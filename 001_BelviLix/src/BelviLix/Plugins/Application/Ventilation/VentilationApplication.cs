@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Windows;
 using System.Xml.Linq;
 using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Application.Views;
@@ -36,7 +37,7 @@ namespace BelviLix.Plugins.Application.Ventilation
 
         /// <summary>
         /// Reads the duct the device goes on, then inserts the product of the picked file: a
-        /// silencer, a package, or any other air device.
+        /// silencer, a package, or any other air device. An insert's error is shown to the user.
         /// </summary>
         public virtual void CommandInsert(Version pluginVersion, bool showInsertView, PlatformSettings settings, InsertProductsViewConfig viewConfig)
         {
@@ -46,18 +47,25 @@ namespace BelviLix.Plugins.Application.Ventilation
             if (fileName == null)
                 return;
 
-            string product = File.ReadAllText(fileName);
-            if (XDocument.Parse(product).Root.Name.LocalName == nameof(AirDevicePackage))
+            try
             {
-                VentilationService.InsertAirDevicePackage(XmlSerializeUtils.DeserializeObject<AirDevicePackage>(product, null));
-                return;
-            }
+                string product = File.ReadAllText(fileName);
+                if (XDocument.Parse(product).Root.Name.LocalName == nameof(AirDevicePackage))
+                {
+                    VentilationService.InsertAirDevicePackage(XmlSerializeUtils.DeserializeObject<AirDevicePackage>(product, null));
+                    return;
+                }
 
-            AirDevice airDevice = Utils.DeserializeToProduct(product);
-            if (airDevice is Silencer)
-                VentilationService.InsertSilencer((Silencer)airDevice);
-            else
-                VentilationService.InsertAirDevice(airDevice, showInsertView, settings, viewConfig);
+                AirDevice airDevice = Utils.DeserializeToProduct(product);
+                if (airDevice is Silencer)
+                    VentilationService.InsertSilencer((Silencer)airDevice);
+                else
+                    VentilationService.InsertAirDevice(airDevice, showInsertView, settings, viewConfig);
+            }
+            catch (Exception e)
+            {
+                MessageBox.Show("Cannot insert the product." + Environment.NewLine + e.Message, PluginName, MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
         }
 
         /// <summary>
@@ -106,12 +114,13 @@ namespace BelviLix.Plugins.Application.Ventilation
         }
 
         /// <summary>
-        /// Shows the product stored on the selected part, or says that nothing was selected.
+        /// Shows the product stored on the selected part with its selected variant, or says that
+        /// nothing was selected.
         /// </summary>
         public virtual void ViewProduct(Version pluginVersion, PlatformSettings settings)
         {
             AirDevice airDevice = VentilationService.GetAirDevice();
-            DetailsView.Show(PluginName + ": product", airDevice, "No product was selected.");
+            DetailsView.Show(PluginName + ": product", airDevice, "No product was selected.", airDevice?.GetSelectedVariant());
         }
 
         /// <summary>

@@ -29,8 +29,8 @@ namespace BelviLix.Plugins.Application.ViewModels
 
             ClimateBeamVariant beamVariant = SelectedVariant as ClimateBeamVariant;
             SelectedSystem = Find(VentilationSystems, roomSettings != null ? roomSettings.SupplySystemID : SelectedVariant.SystemId);
-            SelectedCoolingSystem = roomSettings != null ? Find(CoolingAndHeatingSystems, roomSettings.CoolingSystemID) : beamVariant?.CoolingSystem;
-            SelectedHeatingSystem = roomSettings != null ? Find(CoolingAndHeatingSystems, roomSettings.HeatingSystemID) : beamVariant?.HeatingSystem;
+            SelectedCoolingSystem = Find(CoolingAndHeatingSystems, roomSettings != null ? roomSettings.CoolingSystemID : beamVariant?.CoolingSystem?.ID);
+            SelectedHeatingSystem = Find(CoolingAndHeatingSystems, roomSettings != null ? roomSettings.HeatingSystemID : beamVariant?.HeatingSystem?.ID);
         }
 
         public AirDevice AirDevice { get; private set; }

@@ -29,6 +29,16 @@ namespace BelviLix.Plugins.Models.Pump
         [XmlIgnore]
         public MemoryStream QpdMemoryStream { get; set; }
 
+        /// <summary>
+        /// QpdMemoryStream's bytes, the way the product file carries the database (base64).
+        /// </summary>
+        [XmlElement("QpdDatabase")]
+        public byte[] QpdDatabase
+        {
+            get { return QpdMemoryStream?.ToArray(); }
+            set { QpdMemoryStream = value != null ? new MemoryStream(value) : null; }
+        }
+
         public List<PumpVariant> Variants { get; set; }
 
         /// <summary>

@@ -30,6 +30,16 @@ namespace BelviLix.Plugins.Models.Ventilation
         [XmlIgnore]
         public MemoryStream QpdMemoryStream { get; set; }
 
+        /// <summary>
+        /// QpdMemoryStream's bytes, the way the product file carries the database (base64).
+        /// </summary>
+        [XmlElement("QpdDatabase")]
+        public byte[] QpdDatabase
+        {
+            get { return QpdMemoryStream?.ToArray(); }
+            set { QpdMemoryStream = value != null ? new MemoryStream(value) : null; }
+        }
+
         public string ManufArticleNumber { get; set; }
 
         /// <summary>
