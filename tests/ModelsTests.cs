@@ -2,6 +2,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using BelviLix.Plugins;
+using BelviLix.Plugins.Application.ViewModels;
 using BelviLix.Plugins.Common;
 using BelviLix.Plugins.MagiCOM;
 using BelviLix.Plugins.Models;
@@ -146,6 +147,25 @@ namespace BelviLix.Tests
 
             Assert.Equal("H2", new RoomSettings().Validate(rooms.Skip(1).ToList()).HeatingSystemID);
             Assert.Null(new RoomSettings().Validate(new List<RoomSettings>()).SupplySystemID);
+        }
+
+        [Fact]
+        public void EachSystemBoxOffersOnlyItsKind()
+        {
+            var systems = new List<BelviLixProjectSystem>
+            {
+                new BelviLixProjectSystem { ID = "V", PipeSystemType = Utils.PipeSystemType.NONE },
+                new BelviLixProjectSystem { ID = "H", PipeSystemType = Utils.PipeSystemType.HEATING },
+                new BelviLixProjectSystem { ID = "C", PipeSystemType = Utils.PipeSystemType.COOLING }
+            };
+
+            var viewModel = new VentilationSystemsSelectionViewModel("Test", new List<string> { "H", "V", "H", "C" }, systems);
+
+            Assert.Equal(new[] { "V" }, viewModel.VentilationSystems.Select(system => system.ID));
+            Assert.Equal(new[] { "H" }, viewModel.HeatingSystems.Select(system => system.ID));
+            Assert.Equal(new[] { "C" }, viewModel.CoolingSystems.Select(system => system.ID));
+            Assert.Null(viewModel.SelectedVentilationSupplySystem);
+            Assert.Equal("V", viewModel.SelectedVentilationExtractSystem.ID);
         }
 
         [Fact]

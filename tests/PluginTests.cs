@@ -6,11 +6,13 @@ using System.Runtime.Serialization;
 using Autodesk.AutoCAD.ApplicationServices;
 using Autodesk.AutoCAD.DatabaseServices;
 using BelviLix.Plugins.Application.Device;
+using BelviLix.Plugins.Application.Ventilation;
 using BelviLix.Plugins.AutoCAD;
 using BelviLix.Plugins.AutoCAD.Device;
 using BelviLix.Plugins.AutoCAD.Properties;
 using BelviLix.Plugins.AutoCAD.Spaces;
 using BelviLix.Plugins.AutoCAD.Ventilation;
+using BelviLix.Plugins.MagiCOM;
 using BelviLix.Plugins.Models;
 using BelviLix.Plugins.Models.Device;
 using BelviLix.Plugins.Models.Spaces;
@@ -111,6 +113,45 @@ namespace BelviLix.Tests
             }
 
             Assert.Contains("-MAGIINSTALLNEWPRODUCT " + silencer.QpdTempFileName + " dSilencerType S1", output.ToString());
+        }
+
+        /// <summary>
+        /// The plug-in's ventilation application asks the server for its version before a command,
+        /// so the room edit is run through the base class here, reading and storing the rooms as
+        /// the plug-in does; the dialog's choice is given.
+        /// </summary>
+        private class RoomApplication : VentilationApplication
+        {
+            private readonly VentilationACADApplication plugin = new VentilationACADApplication("Test");
+            private readonly List<BelviLixProjectSystem> chosen;
+
+            public RoomApplication(List<BelviLixProjectSystem> chosen) : base("Test")
+            {
+                this.chosen = chosen;
+                SpaceService = plugin.SpaceService;
+            }
+
+            public override RoomSettings GetRoomSettings(List<string> idList) => plugin.GetRoomSettings(idList);
+            public override List<BelviLixProjectSystem> VentilationSystemsSelection(object[] values) => chosen;
+            public override string GetPlatformName() => throw new NotSupportedException();
+            public override string GetPlatformVersion() => throw new NotSupportedException();
+            public override int GetBelviLixVersion() => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void EditingRoomsSetsTheChosenSystemAndKeepsEachRoomsOwn()
+        {
+            string room1 = Document.Database.AddObject(new Polyline { Closed = true }).Handle;
+            string room2 = Document.Database.AddObject(new Polyline { Closed = true }).Handle;
+            var application = new RoomApplication(new List<BelviLixProjectSystem> { null, null, null, new BelviLixProjectSystem { ID = "C1" } });
+            application.SpaceService.SaveRoomSettings(room1, new RoomSettings { SupplySystemID = "S1" });
+            application.SpaceService.SaveRoomSettings(room2, new RoomSettings { SupplySystemID = "S2" });
+            Console.SetIn(new StringReader(room1 + " " + room2 + "\n"));
+
+            application.EditRoom(null, RoomSelectionType.RoomTagAndBoundaries, 0, null, null, null);
+
+            Assert.Equal(new[] { "S1", "S2" }, new[] { room1, room2 }.Select(room => application.GetRoomSettings(new List<string> { room }).SupplySystemID));
+            Assert.Equal("C1", application.GetRoomSettings(new List<string> { room1, room2 }).CoolingSystemID);
         }
 
         [Fact]

@@ -52,8 +52,8 @@ namespace BelviLix.Plugins.AutoCAD
                 Command("BLXVIEWAIRDEVICE", "View air device", "Shows the product of a selected air device."),
                 Command("BLXEDITROOM", "Edit room", "Chooses the systems of the selected rooms."),
                 Command("BLXVIEWROOM", "View room", "Shows the settings of a room."),
-                Command("BLXVIEWROOMAIR", "View room air distribution", "Shows the air distribution settings of a room."),
-                Command("BLXVIEWROOMSOUND", "View room sound", "Shows the sound settings of a room."),
+                Command("BLXVIEWROOMAIR", "View room air distribution", "Shows the systems stored for a room."),
+                Command("BLXVIEWROOMSOUND", "View room sound", "Shows the systems stored for a room."),
                 Command("BLXAHU", "Air handling unit", "Reads the air flows and pressure drops of an air handling unit.")
             });
         }

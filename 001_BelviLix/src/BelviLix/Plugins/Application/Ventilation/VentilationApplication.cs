@@ -69,9 +69,9 @@ namespace BelviLix.Plugins.Application.Ventilation
         }
 
         /// <summary>
-        /// Lets the user choose the systems of the selected rooms and stores them on each room.
-        /// The choice starts from the settings the rooms share, or from the values of
-        /// systemsSelectionAllowanceFunc when given.
+        /// Lets the user choose the systems of the selected rooms and stores them on each room;
+        /// where no system is chosen, each room keeps its own. The choice starts from the settings
+        /// the rooms share, or from the values of systemsSelectionAllowanceFunc when given.
         /// </summary>
         public virtual void EditRoom(Version pluginVersion, RoomSelectionType selType, double roomHeight, InsertProductsViewConfig viewConfig, Func<List<ProductInstance>, object[]> systemsSelectionAllowanceFunc, PlatformSettings settings)
         {
@@ -88,13 +88,14 @@ namespace BelviLix.Plugins.Application.Ventilation
             if (systems == null)
                 return;
 
-            roomSettings.SupplySystemID = SystemID(systems, 0);
-            roomSettings.ExtractSystemID = SystemID(systems, 1);
-            roomSettings.HeatingSystemID = SystemID(systems, 2);
-            roomSettings.CoolingSystemID = SystemID(systems, 3);
             foreach (string room in rooms)
             {
-                SpaceService.SaveRoomSettings(room, roomSettings);
+                RoomSettings own = GetRoomSettings(new List<string> { room }) ?? new RoomSettings();
+                own.SupplySystemID = SystemID(systems, 0) ?? own.SupplySystemID;
+                own.ExtractSystemID = SystemID(systems, 1) ?? own.ExtractSystemID;
+                own.HeatingSystemID = SystemID(systems, 2) ?? own.HeatingSystemID;
+                own.CoolingSystemID = SystemID(systems, 3) ?? own.CoolingSystemID;
+                SpaceService.SaveRoomSettings(room, own);
             }
         }
 

@@ -14,16 +14,25 @@ namespace BelviLix.Plugins.Application.ViewModels
         public VentilationSystemsSelectionViewModel(string platformName, List<string> systemIDs, List<BelviLixProjectSystem> systems)
         {
             PlatformName = platformName;
-            Systems = systems;
-            SelectedVentilationSupplySystem = Find(systemIDs, 0);
-            SelectedVentilationExtractSystem = Find(systemIDs, 1);
-            SelectedHeatingSupplySystem = Find(systemIDs, 2);
-            SelectedCoolingSupplySystem = Find(systemIDs, 3);
+            VentilationSystems = systems.FindAll(system => system.PipeSystemType == Utils.PipeSystemType.NONE);
+            HeatingSystems = systems.FindAll(system => system.PipeSystemType == Utils.PipeSystemType.HEATING);
+            CoolingSystems = systems.FindAll(system => system.PipeSystemType == Utils.PipeSystemType.COOLING);
+            SelectedVentilationSupplySystem = Find(VentilationSystems, systemIDs, 0);
+            SelectedVentilationExtractSystem = Find(VentilationSystems, systemIDs, 1);
+            SelectedHeatingSupplySystem = Find(HeatingSystems, systemIDs, 2);
+            SelectedCoolingSupplySystem = Find(CoolingSystems, systemIDs, 3);
         }
 
         public string PlatformName { get; private set; }
 
-        public List<BelviLixProjectSystem> Systems { get; private set; }
+        /// <summary>
+        /// The choices of the two ventilation boxes; the heating and cooling boxes have their own.
+        /// </summary>
+        public List<BelviLixProjectSystem> VentilationSystems { get; private set; }
+
+        public List<BelviLixProjectSystem> HeatingSystems { get; private set; }
+
+        public List<BelviLixProjectSystem> CoolingSystems { get; private set; }
 
         public BelviLixProjectSystem SelectedVentilationSupplySystem { get; set; }
 
@@ -33,11 +42,11 @@ namespace BelviLix.Plugins.Application.ViewModels
 
         public BelviLixProjectSystem SelectedCoolingSupplySystem { get; set; }
 
-        private BelviLixProjectSystem Find(List<string> systemIDs, int index)
+        private static BelviLixProjectSystem Find(List<BelviLixProjectSystem> systems, List<string> systemIDs, int index)
         {
             if (systemIDs == null || index >= systemIDs.Count)
                 return null;
-            return Systems.Find(system => system.ID == systemIDs[index]);
+            return systems.Find(system => system.ID == systemIDs[index]);
         }
     }
 }

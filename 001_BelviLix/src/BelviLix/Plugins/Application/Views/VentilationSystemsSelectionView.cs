@@ -12,10 +12,10 @@ namespace BelviLix.Plugins.Application.Views
         public VentilationSystemsSelectionView(VentilationSystemsSelectionViewModel viewModel)
         {
             var panel = new StackPanel();
-            DialogBuilder.AddChoice(panel, "Ventilation supply system", viewModel.Systems, "Name", viewModel, nameof(viewModel.SelectedVentilationSupplySystem));
-            DialogBuilder.AddChoice(panel, "Ventilation extract system", viewModel.Systems, "Name", viewModel, nameof(viewModel.SelectedVentilationExtractSystem));
-            DialogBuilder.AddChoice(panel, "Heating supply system", viewModel.Systems, "Name", viewModel, nameof(viewModel.SelectedHeatingSupplySystem));
-            DialogBuilder.AddChoice(panel, "Cooling supply system", viewModel.Systems, "Name", viewModel, nameof(viewModel.SelectedCoolingSupplySystem));
+            DialogBuilder.AddChoice(panel, "Ventilation supply system", viewModel.VentilationSystems, "Name", viewModel, nameof(viewModel.SelectedVentilationSupplySystem));
+            DialogBuilder.AddChoice(panel, "Ventilation extract system", viewModel.VentilationSystems, "Name", viewModel, nameof(viewModel.SelectedVentilationExtractSystem));
+            DialogBuilder.AddChoice(panel, "Heating supply system", viewModel.HeatingSystems, "Name", viewModel, nameof(viewModel.SelectedHeatingSupplySystem));
+            DialogBuilder.AddChoice(panel, "Cooling supply system", viewModel.CoolingSystems, "Name", viewModel, nameof(viewModel.SelectedCoolingSupplySystem));
             DialogBuilder.Complete(this, viewModel.PlatformName + ": room systems", panel, () => { });
         }
     }
