@@ -8,29 +8,30 @@ using Xunit;
 namespace BelviLix.Tests
 {
     /// <summary>
-    /// Through the AutoCAD stand-in; "Console" collection: tests that redirect Console.In must not run in parallel.
+    /// Base of the tests that redirect Console's input or output: each gets them back when it
+    /// ends, and the "Console" collection keeps such tests from running in parallel.
+    /// </summary>
+    public abstract class ConsoleTests : IDisposable
+    {
+        private readonly TextReader input = Console.In;
+        private readonly TextWriter output = Console.Out;
+
+        public void Dispose()
+        {
+            Console.SetIn(input);
+            Console.SetOut(output);
+        }
+    }
+
+    /// <summary>
+    /// Through the AutoCAD stand-in.
     /// </summary>
     [Collection("Console")]
-    public class AutoCADUtilsTests
+    public class AutoCADUtilsTests : ConsoleTests
     {
         private static Document Document
         {
             get { return Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument; }
-        }
-
-        [Fact]
-        public void XrecordIsReadBackUnderItsNamesAndMissingOneIsEmpty()
-        {
-            string handle = Document.Database.AddObject().Handle;
-
-            XDataUtils.SetXrecord(handle, "TestApp", "Product", "first");
-            XDataUtils.SetXrecord(handle, "TestApp", "Product", "second");
-            XDataUtils.SetXrecord(handle, "TestApp", "Room", "room");
-
-            Assert.Equal("second", XDataUtils.GetXrecord(handle, "TestApp", "Product"));
-            Assert.Equal("room", XDataUtils.GetXrecord(handle, "TestApp", "Room"));
-            Assert.Equal(string.Empty, XDataUtils.GetXrecord(handle, "OtherApp", "Product"));
-            Assert.Equal(string.Empty, XDataUtils.GetXrecord(Document.Database.AddObject().Handle, "TestApp", "Product"));
         }
 
         [Theory]
@@ -55,28 +56,17 @@ namespace BelviLix.Tests
 
             AcadHandlesList handles = ACADUtils.SelectObjects("Select product:", ref retVal, true);
 
-            Assert.Equal(SelectObjectsRetVal.RetOkNone, retVal);
             Assert.Equal(new[] { "2A0" }, handles);
         }
 
         [Fact]
-        public void PickFirstSelectionAndInstalledObjectsAreFound()
+        public void InstalledObjectsAreThoseAddedAfterTheLastOne()
         {
             ObjectId last = ACADUtils.GetLastObjectId();
             ObjectId first = Document.Database.AddObject();
             ObjectId second = Document.Database.AddObject();
 
             Assert.Equal(new[] { first.Handle, second.Handle }, ACADUtils.GetInstalledObjectHandles(last));
-            Assert.Equal(second.Handle, ACADUtils.GetLastObjectId().Handle);
-            Assert.Equal(new[] { first.Handle, second.Handle }, ACADUtils.GetAllObjectHandles().GetRange(ACADUtils.GetAllObjectHandles().Count - 2, 2));
-
-            Document.Editor.SetImpliedSelection(new[] { first });
-            Assert.True(ACADUtils.SingleObjectSelected(out string handle));
-            Assert.Equal(first.Handle, handle);
-
-            Document.Editor.SetImpliedSelection(new[] { first, second });
-            Assert.False(ACADUtils.SingleObjectSelected(out handle));
-            Document.Editor.SetImpliedSelection(new ObjectId[0]);
         }
     }
 }

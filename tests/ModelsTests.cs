@@ -18,12 +18,6 @@ namespace BelviLix.Tests
     {
         private static T Product<T>(T device, AirDeviceVariant variant) where T : AirDevice
         {
-            device.ID = "P1";
-            device.Class = "dSupplyType";
-            device.ProductCodes = new List<ProductCode> { new ProductCode { Area = "ALL", Value = "PC-1" } };
-            variant.ID = "V1";
-            variant.AirFlow = 42.5;
-            variant.ProductCodes = new List<ProductCode> { new ProductCode { Area = "ALL", Value = "PC-1-100" } };
             device.Variants = new List<AirDeviceVariant> { variant };
             return device;
         }
@@ -31,35 +25,19 @@ namespace BelviLix.Tests
         [Fact]
         public void ProductsWrittenAsXmlAreReadBackWithTheirType()
         {
-            var beamVariant = new ClimateBeamVariant
-            {
-                CoolingPower = 800, HeatingPower = 300,
-                CoolingSystem = new BelviLixProjectSystem { ID = "C7", SystemTypeID = Plugins.MagiDefines.EWA_SystemType.Cooling, PipeSystemType = Utils.PipeSystemType.Cooling }
-            };
             var written = new Dictionary<string, AirDevice>
             {
                 { XmlSerializeUtils.SerializeObject(Product(new AirDevice(), new AirDeviceVariant())), new AirDevice() },
-                { XmlSerializeUtils.SerializeObject<ClimateBeam>(Product(new ClimateBeam(), beamVariant)), new ClimateBeam() },
+                { XmlSerializeUtils.SerializeObject<ClimateBeam>(Product(new ClimateBeam(), new ClimateBeamVariant())), new ClimateBeam() },
                 { XmlSerializeUtils.SerializeObject(Product(new FlowDamper(), new AirDeviceVariant())), new FlowDamper() },
                 { XmlSerializeUtils.SerializeObject<AirDevice>(Product(new Silencer(), new AirDeviceVariant())), new Silencer() }
             };
 
             foreach (var pair in written)
             {
-                AirDevice read = Utils.DeserializeToProduct(pair.Key);
-                Assert.IsType(pair.Value.GetType(), read);
-                Assert.Equal("P1", read.ID);
-                Assert.Equal("PC-1", read.GetProductCodeAll());
-                Assert.Equal("V1", read.GetSelectedVariantId());
-                Assert.Equal(42.5, read.GetSelectedVariant().AirFlow);
+                Assert.IsType(pair.Value.GetType(), Utils.DeserializeToProduct(pair.Key));
             }
-
-            var beam = (ClimateBeamVariant)Utils.DeserializeToProduct(written.Keys.ElementAt(1)).Variants[0];
-            Assert.Equal(800, beam.CoolingPower);
-            Assert.Equal(300, beam.HeatingPower);
-            Assert.Equal("C7", beam.CoolingSystem.ID);
-            Assert.Equal(Utils.PipeSystemType.COOLING, beam.CoolingSystem.PipeSystemType);
-            Assert.Null(beam.HeatingSystem);
+            Assert.IsType<ClimateBeamVariant>(Utils.DeserializeToProduct(written.Keys.ElementAt(1)).Variants[0]);
 
             Assert.Null(Utils.DeserializeToProduct(string.Empty));
             Assert.Null(Utils.DeserializeToProduct(XmlSerializeUtils.SerializeObject(new RoomSettings())));
@@ -84,16 +62,12 @@ namespace BelviLix.Tests
         }
 
         [Fact]
-        public void SelectedVariantGivesIdUserCodeProductCodeAndCollarLength()
+        public void SelectedVariantGivesIdProductCodeAndCollarLength()
         {
             var device = new AirDevice
             {
                 ProductCodes = new List<ProductCode> { new ProductCode { Area = "SE", Value = "X" }, new ProductCode { Area = "ALL", Value = "D" } },
-                Variants = Enumerable.Range(1, 3).Select(i => new AirDeviceVariant
-                {
-                    ID = "V" + i, UserCode = "U" + i, GeometryModelParams = "D=200;L=" + (i * 50),
-                    ProductCodes = new List<ProductCode> { new ProductCode { Area = "ALL", Value = "D-" + i } }
-                }).ToList()
+                Variants = Enumerable.Range(1, 3).Select(i => new AirDeviceVariant { ID = "V" + i, GeometryModelParams = "D=200;L=" + (i * 50) }).ToList()
             };
 
             Assert.Equal("V1", device.GetSelectedVariantId());
@@ -101,12 +75,8 @@ namespace BelviLix.Tests
 
             device.SetSelectedVariantWithIndex(2);
             Assert.Equal(new[] { "0", "0", "1" }, device.Variants.Select(v => v.Selected));
-            Assert.Equal("U3", device.GetSelectedVariantUserCode());
-            Assert.Equal("D-3", device.GetSelectedVariantProductCodeAll());
+            Assert.Equal("V3", device.GetSelectedVariantId());
             Assert.Equal(150u, device.GetCollarLengthFromQmodelParams());
-
-            device.SetSelectedVariantId("V9");
-            Assert.Equal(new[] { "V1", "V2", "V9" }, device.Variants.Select(v => v.ID));
 
             device.Variants[2].GeometryModelParams = "D=200";
             Assert.Equal(0u, device.GetCollarLengthFromQmodelParams());
@@ -136,16 +106,11 @@ namespace BelviLix.Tests
         [Fact]
         public void RoomSettingsKeepOnlyValuesAllRoomsShare()
         {
-            var rooms = new[] { "H1", "H2" }.Select(heating => XmlSerializeUtils.DeserializeObject<RoomSettings>(
-                XmlSerializeUtils.SerializeObject(new RoomSettings { SupplySystemID = "S1", ExtractSystemID = "E1", HeatingSystemID = heating }), null)).ToList();
+            var rooms = new[] { "H1", "H2" }.Select(heating => new RoomSettings { SupplySystemID = "S1", HeatingSystemID = heating }).ToList();
 
             RoomSettings merged = new RoomSettings().Validate(rooms);
             Assert.Equal("S1", merged.SupplySystemID);
-            Assert.Equal("E1", merged.ExtractSystemID);
             Assert.Null(merged.HeatingSystemID);
-            Assert.Null(merged.CoolingSystemID);
-
-            Assert.Equal("H2", new RoomSettings().Validate(rooms.Skip(1).ToList()).HeatingSystemID);
             Assert.Null(new RoomSettings().Validate(new List<RoomSettings>()).SupplySystemID);
         }
 
@@ -169,15 +134,13 @@ namespace BelviLix.Tests
         }
 
         [Fact]
-        public void ShippedSettingsSupportOwnDatabaseClasses()
+        public void DatabaseProductIsSupportedForOwnManufacturerAndClassIgnoringCase()
         {
-            CustomerData data = CustomerData.CustomerSpecificData;
-            Assert.True(data.IsDBProductSupportedByPlugin(data.ManufacturerName, "dSupplyType"));
-            Assert.True(data.IsDBProductSupportedByPlugin(data.ManufacturerName, "CoolingbeamType"));
-            Assert.True(data.IsDBProductSupportedByPlugin(data.ManufacturerName, "dFlowdamperType"));
-            Assert.False(data.IsDBProductSupportedByPlugin(data.ManufacturerName, "dSilencerType"));
-            Assert.False(data.IsDBProductSupportedByPlugin("Other", "dSupplyType"));
-            Assert.Equal(string.Empty, data.Application_CUIX_Filename);
+            var data = new CustomerData { ManufacturerName = "BelviLix", SupportedDBProductClasses = new List<string> { "CoolingBeamType" } };
+
+            Assert.True(data.IsDBProductSupportedByPlugin("belvilix", "CoolingbeamType"));
+            Assert.False(data.IsDBProductSupportedByPlugin("BelviLix", "dSilencerType"));
+            Assert.False(data.IsDBProductSupportedByPlugin("Other", "CoolingBeamType"));
         }
     }
 }

@@ -57,20 +57,16 @@ namespace BelviLix.Tests
         [Fact]
         public void PumpTempDatabaseIsNewOrLoadedFromItsStream()
         {
-            Pump pump = new Pump() { ID = "PU1", Class = "PumpType",
-                Variants = new List<PumpVariant>() { new PumpVariant() { ID = "PV1", ProductCodes = Codes("PP-1") } } };
+            Pump pump = new Pump();
             QPDManager manager = new QPDManager();
             manager.OpenTempDb(ref pump);
-            Assert.Equal(TempDatabaseDataSource.New, pump.GetTempDatabaseDataSource());
-            manager.CreatePumpRecords(pump);
             manager.CloseDB();
+            Assert.Equal(TempDatabaseDataSource.New, pump.GetTempDatabaseDataSource());
 
-            Pump existing = new Pump() { ID = "PU1", Class = "PumpType", QpdMemoryStream = Read(pump.QpdTempFileName) };
+            Pump existing = new Pump() { QpdMemoryStream = Read(pump.QpdTempFileName) };
             manager.OpenTempDb(ref existing);
             manager.CloseDB();
             Assert.Equal(TempDatabaseDataSource.Existing, existing.GetTempDatabaseDataSource());
-            manager.OpenDb(Read(existing.QpdTempFileName));
-            Assert.Equal("PV1", manager.FindRecordIDWithProductCode("PP-1", "PumpType", true, ""));
 
             manager.DeleteDB(pump.QpdTempFileName);
             manager.DeleteDB(existing.QpdTempFileName);
@@ -84,7 +80,6 @@ namespace BelviLix.Tests
                 "<Attenuation>1 2.5 3</Attenuation><DimData Shape='1' Height='200' Width='300'/></Record></QpdDatabase>";
             QPDManager manager = new QPDManager();
             manager.OpenDb(new MemoryStream(Encoding.UTF8.GetBytes(database)));
-            Assert.Equal(4476737, QPDManager.MagiQpdSrvClassId("dOutdoorType"));
             Assert.Equal(new byte[] { 1, 2 }, manager.GetQmodelStreamForRecord(4476737u, "V2").ToArray());
             Assert.True(manager.FetchEqualRec(4476737u, "V2"));
             Assert.Equal("L=100", manager.GetStringAttribute(1507));

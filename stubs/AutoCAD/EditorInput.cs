@@ -67,7 +67,6 @@ namespace Autodesk.AutoCAD.EditorInput
     public class Editor
     {
         private readonly Database database;
-        private ObjectId[] impliedSelection = new ObjectId[0];
 
         internal Editor(Database database)
         {
@@ -75,9 +74,9 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         /// <summary>
-        /// Transforms user coordinates into world coordinates; identity unless set.
+        /// Transforms user coordinates into world coordinates: the identity here.
         /// </summary>
-        public Matrix3d CurrentUserCoordinateSystem { get; set; } = Matrix3d.Identity;
+        public Matrix3d CurrentUserCoordinateSystem { get; } = Matrix3d.Identity;
 
         /// <summary>
         /// Writes the command; "_RECTANG" with two corners also adds the closed rectangular
@@ -140,16 +139,11 @@ namespace Autodesk.AutoCAD.EditorInput
         }
 
         /// <summary>
-        /// The pick-first selection: OK with the objects selected before the command, Error when
-        /// there are none.
+        /// The pick-first selection: nothing is selected before a command here, so Error.
         /// </summary>
         public PromptSelectionResult SelectImplied()
         {
-            if (impliedSelection.Length == 0)
-            {
-                return new PromptSelectionResult(PromptStatus.Error, null);
-            }
-            return new PromptSelectionResult(PromptStatus.OK, new SelectionSet(impliedSelection));
+            return new PromptSelectionResult(PromptStatus.Error, null);
         }
 
         /// <summary>
@@ -164,11 +158,6 @@ namespace Autodesk.AutoCAD.EditorInput
                 throw new EndOfStreamException("The input has ended.");
             }
             return line;
-        }
-
-        public void SetImpliedSelection(ObjectId[] selectedObjects)
-        {
-            impliedSelection = selectedObjects;
         }
     }
 }

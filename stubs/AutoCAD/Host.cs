@@ -1,7 +1,6 @@
 // Stand-in for AutoCAD: the host program that loads a plug-in and runs its commands typed on standard input.
 using System;
 using System.Collections.Generic;
-using System.Linq;
 using System.Reflection;
 
 namespace Autodesk.AutoCAD.Runtime
@@ -16,41 +15,28 @@ namespace Autodesk.AutoCAD.Runtime
         {
             Assembly plugin = Assembly.LoadFrom(args[0]);
 
-            ExtensionApplicationAttribute start = plugin.GetCustomAttribute<ExtensionApplicationAttribute>();
-            Type startType = start != null
-                ? start.Type
-                : plugin.GetExportedTypes().FirstOrDefault(t => typeof(IExtensionApplication).IsAssignableFrom(t)
-                    && !t.IsAbstract && t.GetConstructor(Type.EmptyTypes) != null);
-            IExtensionApplication application = null;
-            if (startType != null)
+            Type startType = plugin.GetCustomAttribute<ExtensionApplicationAttribute>().Type;
+            IExtensionApplication application = (IExtensionApplication)Activator.CreateInstance(startType);
+            try
             {
-                application = (IExtensionApplication)Activator.CreateInstance(startType);
-                try
-                {
-                    application.Initialize();
-                }
-                catch (Exception e)
-                {
-                    Console.WriteLine(e.GetBaseException().Message);
-                }
+                application.Initialize();
+            }
+            catch (Exception e)
+            {
+                Console.WriteLine(e.GetBaseException().Message);
             }
 
+            // The commands are the static command methods of the start class.
             var commands = new Dictionary<string, MethodInfo>(StringComparer.OrdinalIgnoreCase);
-            // The commands are those of the start class, or of every type when there is none.
-            foreach (Type type in startType != null ? new[] { startType } : plugin.GetExportedTypes())
+            foreach (MethodInfo method in startType.GetMethods(BindingFlags.Public | BindingFlags.Static))
             {
-                foreach (MethodInfo method in type.GetMethods())
+                CommandMethodAttribute command = method.GetCustomAttribute<CommandMethodAttribute>();
+                if (command != null)
                 {
-                    CommandMethodAttribute command = method.GetCustomAttribute<CommandMethodAttribute>();
-                    if (command != null)
-                    {
-                        commands[command.GlobalName] = method;
-                    }
+                    commands[command.GlobalName] = method;
                 }
             }
 
-            // One instance per class of instance command methods, made at its first command.
-            var instances = new Dictionary<Type, object>();
             while (true)
             {
                 Console.Write("Command: ");
@@ -73,13 +59,7 @@ namespace Autodesk.AutoCAD.Runtime
                 }
                 try
                 {
-                    object target = null;
-                    if (!method.IsStatic && !instances.TryGetValue(method.DeclaringType, out target))
-                    {
-                        target = Activator.CreateInstance(method.DeclaringType);
-                        instances.Add(method.DeclaringType, target);
-                    }
-                    method.Invoke(target, null);
+                    method.Invoke(null, null);
                 }
                 catch (Exception e)
                 {
@@ -88,10 +68,7 @@ namespace Autodesk.AutoCAD.Runtime
             }
             Console.WriteLine();
 
-            if (application != null)
-            {
-                application.Terminate();
-            }
+            application.Terminate();
             return 0;
         }
     }

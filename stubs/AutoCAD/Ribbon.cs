@@ -53,7 +53,6 @@ namespace Autodesk.Windows
 
     public enum RibbonItemSize
     {
-        Standard,
         Large
     }
 

@@ -100,11 +100,6 @@ namespace BelviLix.Plugins.AutoCAD.AHU
             Offset = MagiComUtils.GetMagiComUtilsInstance().GetPartAttribute<Point3D>(Handle, "/part/position/wcs").Z;
         }
 
-        public BaseBelviLixAhu()
-        {
-            InitializeProperties();
-        }
-
         [OnDeserializing()]
         private void OnDeserializingMethod(StreamingContext context)
         {

@@ -17,15 +17,9 @@ namespace BelviLix.Plugins.Models.AHU
         /// </summary>
         public AirSides AirSides { get; private set; }
 
-        /// <summary>
-        /// Whether the configurator takes inlet and outlet pressure drops separately.
-        /// </summary>
-        public bool SeparateInletAndOutlet { get; private set; }
-
         public void SetConfiguratorInputValues(AirSides airSides, bool separateInletAndOutlet)
         {
             AirSides = airSides;
-            SeparateInletAndOutlet = separateInletAndOutlet;
         }
     }
 }

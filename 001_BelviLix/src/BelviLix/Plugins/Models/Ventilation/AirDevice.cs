@@ -47,8 +47,6 @@ namespace BelviLix.Plugins.Models.Ventilation
         /// </summary>
         public string InstallationDefinition { get; set; }
 
-        public string UserCode { get; set; }
-
         /// <summary>
         /// Whether the QPD records of the device already exist; null when not known.
         /// </summary>
