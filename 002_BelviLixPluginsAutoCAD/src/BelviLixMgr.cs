@@ -54,7 +54,10 @@ namespace BelviLix.Plugins.AutoCAD
 						// are allowed; otherwise selectedAhu stays null and the unit branch below
 						// decides.
 						if (belviLixAhu.IsComponent && !only_unit)
+						{
 							selectedAhu = BelviLixAhuComponent.CreateAhu(constructionString);
+							selectedAhu.Handle = ahuPartMainPartHandle;
+						}
 						// Stored data may carry no application name; the caller's customer data is
 						// filled in so later reads use the right record names.
 						if (string.IsNullOrEmpty(belviLixAhu.CustomerData.ApplicationName))
@@ -120,6 +123,7 @@ namespace BelviLix.Plugins.AutoCAD
 										if (viewOnly)
 										{
 											belviLixAhus.Add(matchingAhu);
+											belviLixAhus.Add(selectedAhu);
 											return belviLixAhus;
 										}
 										throw ex;

@@ -87,7 +87,10 @@ namespace BelviLix.Plugins.AutoCAD
                     }
                 }
             }
-            catch (Exception) { }
+            catch (Exception ex)
+            {
+                Autodesk.AutoCAD.ApplicationServices.Application.ShowAlertDialog(customerName + ": the ribbon panel could not be created." + Environment.NewLine + ex.Message);
+            }
             finally
             {
                 // The handler is re-subscribed on every call, even after an exception or when the
@@ -211,7 +214,7 @@ namespace BelviLix.Plugins.AutoCAD
             foreach (var ribbonItem_ in ribbonPanel.Source.Items)
             {
                 // Text is read without a null check, so an item in the panel with null Text makes
-                // Equals throw; the exception is swallowed in CreateRibbonPanel.
+                // Equals throw; CreateRibbonPanel shows the exception in an alert.
                 if (ribbonItem_.Text.Equals(ribbonSplitButton_.Text))
                 {
                     if (ribbonItem_ is RibbonSplitButton)

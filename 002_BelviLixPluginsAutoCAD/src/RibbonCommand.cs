@@ -86,7 +86,8 @@ namespace BelviLix.Plugins.AutoCAD
 		{
 			Document document = Autodesk.AutoCAD.ApplicationServices.Core.Application.DocumentManager.MdiActiveDocument;
 
-			if (parameter is RibbonButton)
+			// With no drawing open there is no document to send the command to.
+			if (parameter is RibbonButton && document != null)
 			{
 				RibbonButton button = (parameter as RibbonButton);
 				// The trailing space works like pressing Enter, so the command runs. A button with

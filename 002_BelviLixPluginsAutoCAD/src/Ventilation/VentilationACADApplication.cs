@@ -40,7 +40,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
 		{
 			if (BelviLixLoaded())
 			{
-				base.CommandInsert(pluginVersion, showInsertView, settings, null);
+				base.CommandInsert(pluginVersion, showInsertView, settings, viewConfig);
 			}
 			else
 			{

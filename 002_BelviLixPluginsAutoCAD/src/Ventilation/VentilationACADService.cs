@@ -45,8 +45,8 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
             try
             {
                 // The temporary QPD file must exist before the dialog and the project insert,
-                // because both go through QpdTempFileName. It is deleted at the end only on the
-                // non-throwing path.
+                // because both go through QpdTempFileName. It is deleted at the end, also when the
+                // insert throws.
                 CreateTempDatabase(ref airDevice);
 
                 if (showInsertView)
@@ -137,13 +137,15 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                     // instead of created directly.
                     productCodeAll = McCommandLineInsert(airDevice);
                 }
-
-                DeleteTempDatabase(airDevice);
             }
             catch (Exception e)
             {
                 MessageBox.Show("Cannot insert device to BelviLix project." + Environment.NewLine + e.Message,
                               "Air device insert operation", MessageBoxButton.OK, MessageBoxImage.Hand);
+            }
+            finally
+            {
+                DeleteTempDatabase(airDevice);
             }
 
             return productCodeAll;
@@ -182,6 +184,10 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                         break;
                     case 2:
                         handle = CreateCombinationDevice(package, ref allHandles, ref retVal);
+                        if (handle == string.Empty)
+                        {
+                            throw new Exception();
+                        }
                         break;
                 }
 
@@ -204,15 +210,15 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                     // part's final position and direction.
                     CreateInfoTextForAirDevicePackage(package, handle);
                 }
-
-                qpdManager.CloseDatabase();
             }
             catch (Exception)
             {
-                // Any failure, including a device that could not be created, returns empty. The
-                // database opened in qpdManager is then left open, because CloseDatabase is only
-                // reached on success.
+                // Any failure, including a device that could not be created, returns empty.
                 return string.Empty;
+            }
+            finally
+            {
+                qpdManager.CloseDatabase();
             }
 
             // On success this returns the variant product code of the main (exhaust, for
@@ -387,12 +393,14 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
             string ID = manager.FindRecordIDWithProductCode(silencer.ProductCodes[0].Value, silencer.Class, false, "");
             if (ID == string.Empty)
             {
+                manager.CloseDB();
                 throw new Exception("Product could not be found from database.");
             }
 
             string variantID = manager.FindRecordIDWithProductCode(silencer.Variants[0].ProductCodes[0].Value, silencer.Class, true, "");
             if (variantID == string.Empty)
             {
+                manager.CloseDB();
                 throw new Exception("Variant could not be found from database.");
             }
 
@@ -404,6 +412,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
             airDevice.ID = ID;
             manager.OpenTempDb<AirDevice>(ref airDevice);
             manager.CopyAirDeviceRecords(ref airDevice);
+            manager.CloseDB();
 
             Application.DocumentManager.MdiActiveDocument.Editor.Command("-MAGIINSTALLNEWPRODUCT", airDevice.QpdTempFileName, silencer.Class, ID);
 
@@ -724,13 +733,15 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                     AcadHandlesList handles = magiCom.GetPackagePartList(handle);
                     List<BelviLixProjectSystem> systems = magiCom.GetVentilationSystems();
                     // Systems are looked up by id; a part whose system is missing from both lists
-                    // gives a null system.
+                    // is skipped.
                     systems.AddRange(magiCom.GetCoolingAndHeatingSystems());
 
                     foreach (string h in handles)
                     {
                         string partSystemId = magiCom.GetPartAttribute<string>(h, "/part/system/id");
                         BelviLixProjectSystem system = systems.Find(sys => { return sys.ID == partSystemId; });
+                        if (system == null)
+                            continue;
                         if (system.SystemTypeID == MagiDefines.EWA_SystemType.Cooling)
                         {
                             if (system.PipeSystemType == PipeSystemType.Heating)
@@ -746,7 +757,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                     }
                 }
             }
-            else
+            else if (variant != null)
             {
                 variant.AirFlow = magiCom.GetPartAttribute<float>(handle, "/part/qv_sizingflow/ls", 0.0f);
             }
@@ -801,7 +812,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
         /// <summary>
         /// The exhaust device is the reference part. Ports 790–799 of its model become stubs for
         /// the outdoor side, and the outdoor device is linked to one connection stub. Returns empty
-        /// if either device has no variant.
+        /// if either device has no variant or the exhaust device cannot be created.
         /// </summary>
         private string CreateCombinationDevice(AirDevicePackage devicePackage, ref AcadHandlesList handles, 
                                                ref string variantProductCodeExhaust)
@@ -815,8 +826,10 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
             int heightLevel = devicePackage.HeightLevel;
             // Create "handle" part (exhaust device) to use as reference for rest of the product components
             string handle = CreateAirDevice(devicePackage, exhaustWallCowl, ref variantProductCodeExhaust);
-            // The handle is added even if CreateAirDevice returned empty, so callers may receive
-            // an empty entry in the list.
+            if (handle == string.Empty)
+            {
+                return string.Empty;
+            }
             handles.Add(handle);
 
             if (string.IsNullOrEmpty(exhaustWallCowl.ID) && string.IsNullOrEmpty(variant.ID))
