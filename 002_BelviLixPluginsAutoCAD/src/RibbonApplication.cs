@@ -237,9 +237,9 @@ namespace BelviLix.Plugins.AutoCAD
             var buttonAvailable_ = false;
             // A new button is built before the duplicate check and is discarded when a button with
             // the same name already exists in the split button.
-            foreach (var ribbonButton_2 in ribbonSplitButton.Items)
+            foreach (var existingButton_ in ribbonSplitButton.Items)
             {
-                if (ribbonButton_2.Name.Equals(ribbonButton_.Name))
+                if (existingButton_.Name.Equals(ribbonButton_.Name))
                 {
                     buttonAvailable_ = true;
                     break;

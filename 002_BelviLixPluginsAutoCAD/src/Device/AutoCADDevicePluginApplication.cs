@@ -58,9 +58,9 @@ namespace BelviLix.Plugins.AutoCAD.Device
             customerData.SessionGuid = Guid.NewGuid();
             validateSystems = false;
             DeviceProject result = new DeviceProject();
-            PluginDevice PluginDevice = new PluginDevice();
-            PluginDevice.CustomerData = customerData;
-            result.Devices.Add(PluginDevice);
+            PluginDevice pluginDevice = new PluginDevice();
+            pluginDevice.CustomerData = customerData;
+            result.Devices.Add(pluginDevice);
             MagiComUtils magiCom = MagiComUtils.GetMagiComUtilsInstance();
             if (magiCom.IsBelviLixLoaded(20130400, true))
             {

@@ -310,8 +310,8 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                     return null;
                 }
                 // The returned article number is stored as ManufArticleNumber.
-                string accessories = ConnectionModule.CloudGetManufacturerArticleNumber(productKey, serviceId);
-                if (string.IsNullOrEmpty(accessories))
+                string manufArticleNumber = ConnectionModule.CloudGetManufacturerArticleNumber(productKey, serviceId);
+                if (string.IsNullOrEmpty(manufArticleNumber))
                     return null;
 
                 // Create a new empty product
@@ -347,7 +347,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                 {
                     // Set attribute values to Airdevice and its variant
                     airDevice.ID = magiCom.GetPartAttribute<string>(handle, "/Part/Serie/ID");
-                    airDevice.ManufArticleNumber = accessories;
+                    airDevice.ManufArticleNumber = manufArticleNumber;
                     string productCode = magiCom.GetPartAttribute<string>(handle, "/part/product/productcode");
                     airDevice.ProductCodes = new List<ProductCode>();
                     airDevice.ProductCodes.Add(new ProductCode() { Area = "ALL", Value = productCode });
@@ -687,11 +687,11 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                 int index = productCode.IndexOf("-", StringComparison.Ordinal);
                 if (index >= 0)
                 {
-                    string remove1 = productCode.Remove(0, index + 1);
-                    index = remove1.IndexOf("-", StringComparison.Ordinal);
+                    string afterFirstDash = productCode.Remove(0, index + 1);
+                    index = afterFirstDash.IndexOf("-", StringComparison.Ordinal);
                     if (index >= 0)
                     {
-                        return remove1.Substring(0, index);
+                        return afterFirstDash.Substring(0, index);
                     }
                 }
             }
@@ -707,9 +707,9 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                 int index = productCode.LastIndexOf("-");
                 if (index < 0)
                     return string.Empty;
-                string remove1 = productCode.Substring(0, index);
-                index = remove1.LastIndexOf("-");
-                return remove1.Substring(index + 1);
+                string beforeLastDash = productCode.Substring(0, index);
+                index = beforeLastDash.LastIndexOf("-");
+                return beforeLastDash.Substring(index + 1);
             }
             return string.Empty;
         }
@@ -856,19 +856,19 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
                                                                                                                  devicePackage.ExhaustDevice.Class,
                                                                            790, 799);
 
-                int p1;
-                double p2, p3;
+                int shapeId;
+                double height, width;
                 // The stubs keep the model's local positions, so each one is raised by the package
                 // height level and moved into the UCS before it is used in the drawing. A zero
                 // width means a round connection, so the height is used as the diameter.
-                if (qpdManager.GetConnectionInfoFromAirDeviceDimData(out p1, out p2, out p3))
+                if (qpdManager.GetConnectionInfoFromAirDeviceDimData(out shapeId, out height, out width))
                 {
                     foreach (BelviLixConnectionStub stub in connStubs)
                     {
                         stub.Position = ACADUtils.TransformByUCSNoInverse(new Point3D(stub.Position.X, stub.Position.Y, stub.Position.Z + heightLevel));
-                        stub.ShapeID = p1;
-                        stub.Height = p2;
-                        stub.Width = p3;
+                        stub.ShapeID = shapeId;
+                        stub.Height = height;
+                        stub.Width = width;
                         stub.Direction = ACADUtils.TransformByUCS(stub.Direction);
                         stub.Normal = ACADUtils.TransformByUCS(stub.Normal);
                         if (stub.Width == 0.0)
