@@ -27,13 +27,12 @@ namespace BelviLix.Plugins.AutoCAD.Device
                 if (!String.IsNullOrEmpty(this.CustomerData.Application_CUIX_Filename))
                 {
                     string cuixFile = this.CustomerData.GetCUIXFilePath();
-                    string cuixFileName = cuixFile;
 
-                    if (!System.IO.File.Exists(cuixFileName))
+                    if (!System.IO.File.Exists(cuixFile))
                     {
                         throw new ApplicationException("Could not find the missing file: " + cuixFile);
                     }
-                    LoadCuix(cuixFileName);
+                    LoadCuix(cuixFile);
                 }
             }
             catch (System.Exception e)

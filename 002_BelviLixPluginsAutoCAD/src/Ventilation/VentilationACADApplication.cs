@@ -206,7 +206,6 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
 			public int Version
 			{
 				get { return IntVersion; }
-				private set { }
 			}
 
 			public override string ToString()

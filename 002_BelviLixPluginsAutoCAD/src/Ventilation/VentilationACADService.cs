@@ -846,7 +846,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
             {
                 if (string.IsNullOrEmpty(variant?.GeometryModelParams))
                 {
-                    variant.GeometryModelParams = qpdManager.GetStringAttribute((short)1507);
+                    variant.GeometryModelParams = qpdManager.GetStringAttribute(1507);
                 }
 
                 // Read connections from all possible cooling and exhaust targets.
@@ -942,11 +942,9 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
             qpdManager = new QPDManager();
             qpdManager.OpenTempDb(ref airDevice);
 
-            Nullable<bool> databaseExistent = airDevice.DatabaseExistent;
-
             // A null DatabaseExistent is treated as false, so records are created from the device
             // data rather than copied.
-            if (!databaseExistent ?? true)
+            if (!airDevice.DatabaseExistent ?? true)
             {
                 qpdManager.CreateAirDeviceRecords(airDevice);
             }
@@ -1131,7 +1129,7 @@ namespace BelviLix.Plugins.AutoCAD.Ventilation
             InsertProductsView insertProductsView = new InsertProductsView(new InsertProductsViewModel(new List<AirDevice>() { airDevice }, systems, coolingAndHeatingSystems, true, null, settings, null));
             var result = insertProductsView.ShowDialog();
             // ShowDialog returns a nullable bool, and a null result counts as cancelled.
-            return (result == true) ? true : false;
+            return result == true;
         }
     }
 }

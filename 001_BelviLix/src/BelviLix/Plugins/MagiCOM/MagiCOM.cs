@@ -99,7 +99,7 @@ namespace BelviLix.Plugins.MagiCOM
             get
             {
                 // Same result as IsLoaded.
-                return (mMc == null) ? false : true;
+                return mMc != null;
             }
         }
 
@@ -171,10 +171,7 @@ namespace BelviLix.Plugins.MagiCOM
             {
                 CheckLoaded();
 
-                string last_error_str = string.Empty;
-                last_error_str = mMc.getLastError();
-
-                return last_error_str;
+                return mMc.getLastError();
             }
         }
 

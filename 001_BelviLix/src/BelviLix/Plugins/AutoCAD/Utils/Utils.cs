@@ -7,7 +7,6 @@ using Autodesk.AutoCAD.DatabaseServices;
 using Autodesk.AutoCAD.Geometry;
 using Autodesk.AutoCAD.EditorInput;
 
-using Aux = Autodesk.AutoCAD.ApplicationServices.Application;
 using BelviLix.Plugins.MagiCOM;
 
 namespace BelviLix.Plugins.AutoCAD.Utils
